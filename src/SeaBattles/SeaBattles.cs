@@ -863,7 +863,7 @@ namespace SeaBattles
 						}
 						if (e == 1)
 						{
-							if (a[xvud, yvud] / 100000 == cheyhod)
+							if (a[xvud, yvud] / 100000 == cheyhod && a[xvud, yvud] / 10 % 10 == 1)
 							{
 								turn_where_gone = 0;
 								if (cx > xvud && cy < yvud) turn_where_gone = 2;
@@ -1079,6 +1079,7 @@ namespace SeaBattles
 		{
 			s = "";
 			s1s = 5;
+			currentcolor = 5;
 			cheyhod = 1;
 		}
 	}
