@@ -27,7 +27,6 @@ namespace GraphABC
 	{
 		public string Title
 		{
-			get { return GraphABC.form.Text; }
 			set { GraphABC.OnWindowThread(() => GraphABC.form.Text = value); }
 		}
 	}
