@@ -846,7 +846,7 @@ namespace SeaBattles
 				}
 				game();
 			}
-			if (x <= height)
+			if (x < height / M * M && y < height / M * N)
 			{
 				int cell = height / M;
 				if (xvud > -1)

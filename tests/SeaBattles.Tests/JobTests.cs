@@ -166,6 +166,8 @@ namespace SeaBattles.Tests
 					screen.ClickCell(x, y);
 					Assert.Equal(-1, xvud);
 				}
+				screen.Click(H, Cell / 2); // the board's right edge
+				Assert.Equal(-1, xvud);
 			}
 		}
 
