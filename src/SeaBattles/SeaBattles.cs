@@ -399,7 +399,7 @@ namespace SeaBattles
 			GraphABC.GraphABC.TextOut(width / 6 - GraphABC.GraphABC.TextWidth("Назад") / 2, height * 20 / 100 * 4 - 10, "Назад");
 		}
 
-		public static void MouseDown4(int x, int y, int mousebutton)
+		public static void MouseDownSettings(int x, int y, int mousebutton)
 		{
 			System.Drawing.Color[] colors =
 			{
@@ -560,7 +560,7 @@ namespace SeaBattles
 			}
 		}
 
-		public static void MouseDown1(int x, int y, int mousebutton)
+		public static void MouseDownStart(int x, int y, int mousebutton)
 		{
 			if (whatdo != 1)
 				return;
@@ -599,7 +599,7 @@ namespace SeaBattles
 			}
 		}
 
-		public static void MouseDown2(int x, int y, int mousebutton)
+		public static void MouseDownSetup(int x, int y, int mousebutton)
 		{
 			int height = GraphABC.GraphABC.WindowHeight();
 			int width = GraphABC.GraphABC.WindowWidth();
@@ -810,7 +810,7 @@ namespace SeaBattles
 			GraphABC.GraphABC.SetBrushColor(bgcolor);
 		}
 
-		public static void MouseDown3(int x, int y, int mousebutton)
+		public static void MouseDownGame(int x, int y, int mousebutton)
 		{
 			int height = GraphABC.GraphABC.WindowHeight();
 			int width = GraphABC.GraphABC.WindowWidth();
@@ -1019,18 +1019,18 @@ namespace SeaBattles
 				if (whatdo == 1)
 				{
 					GraphABC.GraphABC.OnResize = startscreen;
-					GraphABC.GraphABC.OnMouseDown = MouseDown1;
+					GraphABC.GraphABC.OnMouseDown = MouseDownStart;
 				}
 				else if (whatdo == 2)
 				{
 					cheyhod = 1;
 					GraphABC.GraphABC.OnResize = Setbefgame;
-					GraphABC.GraphABC.OnMouseDown = MouseDown2;
+					GraphABC.GraphABC.OnMouseDown = MouseDownSetup;
 				}
 				else if (whatdo == 3)
 				{
 					GraphABC.GraphABC.OnResize = MainMenuSettings;
-					GraphABC.GraphABC.OnMouseDown = MouseDown4;
+					GraphABC.GraphABC.OnMouseDown = MouseDownSettings;
 				}
 				else if (whatdo == 4)
 				{
@@ -1044,7 +1044,7 @@ namespace SeaBattles
 				else if (whatdo == 6)
 				{
 					GraphABC.GraphABC.OnResize = game;
-					GraphABC.GraphABC.OnMouseDown = MouseDown3;
+					GraphABC.GraphABC.OnMouseDown = MouseDownGame;
 				}
 				else if (whatdo == 7)
 				{
