@@ -82,7 +82,7 @@ namespace SeaBattles
 		public static Picture pic5331;
 		public static Picture pic5332;
 		public static string s;
-		public static int s1s;
+		public static int shownColor;
 		public static int whatdo;
 		public static int i;
 		public static int klgamers;
@@ -394,7 +394,7 @@ namespace SeaBattles
 			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("Цвет заднего фона") / 2, height * 15 / 100 * 2 - 10, "Цвет заднего фона");
 			GraphABC.GraphABC.SetFontSize(height * 10 / 100 - GraphABC.GraphABC.TextHeight("Цвет заднего фона") / 5);
 			s = klgamers.ToString();
-			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("<  2  >") / 2, height * 15 / 100 * 3 - 10, "<  " + s1s + "  >");
+			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("<  2  >") / 2, height * 15 / 100 * 3 - 10, "<  " + shownColor + "  >");
 			GraphABC.GraphABC.SetFontSize(height * 10 / 100 + 3);
 			GraphABC.GraphABC.TextOut(width / 6 - GraphABC.GraphABC.TextWidth("Назад") / 2, height * 20 / 100 * 4 - 10, "Назад");
 		}
@@ -430,7 +430,7 @@ namespace SeaBattles
 				else
 					txtcolor = colors[0];
 				bgcolor = colors[currentcolor - 1];
-				s1s = currentcolor;
+				shownColor = currentcolor;
 				MainMenuSettings();
 			}
 			if (x <= width / 2 + GraphABC.GraphABC.TextWidth(" <  2  > ") / 2 && x >= width / 2 + GraphABC.GraphABC.TextWidth(" 2") / 2
@@ -445,7 +445,7 @@ namespace SeaBattles
 				else
 					txtcolor = colors[0];
 				bgcolor = colors[currentcolor - 1];
-				s1s = currentcolor;
+				shownColor = currentcolor;
 				MainMenuSettings();
 			}
 		}
@@ -1078,7 +1078,7 @@ namespace SeaBattles
 		public static void InitFields()
 		{
 			s = "";
-			s1s = 5;
+			shownColor = 5;
 			currentcolor = 5;
 			cheyhod = 1;
 		}

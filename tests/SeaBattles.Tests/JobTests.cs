@@ -82,7 +82,7 @@ namespace SeaBattles.Tests
 				screen.ClickMenu(2);
 				Assert.Equal(3, whatdo);
 				screen.ClickLeft();
-				Assert.Equal(4, s1s);
+				Assert.Equal(4, shownColor);
 				AssertColor(Color.Purple, Pixel(W - 5, 5));
 				screen.ClickBack();
 				Assert.Equal(1, whatdo);
@@ -97,10 +97,10 @@ namespace SeaBattles.Tests
 			{
 				screen.ClickMenu(2);
 				screen.ClickRight();
-				Assert.Equal(1, s1s);
+				Assert.Equal(1, shownColor);
 				AssertColor(Color.Pink, bgcolor);
 				screen.ClickLeft();
-				Assert.Equal(5, s1s);
+				Assert.Equal(5, shownColor);
 				AssertColor(Color.DarkKhaki, bgcolor);
 				screen.ClickBack();
 				screen.ClickMenu(1);
