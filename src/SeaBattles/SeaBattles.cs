@@ -94,8 +94,6 @@ namespace SeaBattles
 		public static int currentcolor;
 		public static byte cheyhod;
 		public static int turn_where_gone;
-		public static int testx;
-		public static int testy;
 		public static int test;
 		public static int strelpush;
 		public static int varpush;
@@ -105,10 +103,6 @@ namespace SeaBattles
 		public static int ateny;
 		public static int endOfgame;
 		public static int klgamersStart;
-		public static int test1;
-		public static int test2;
-		public static int test3;
-		public static int test4;
 		public static System.Drawing.Color bgcolor;
 		public static System.Drawing.Color txtcolor;
 		public static int[,] a = new int[M + 1, N + 1];
@@ -540,10 +534,6 @@ namespace SeaBattles
 				GraphABC.GraphABC.SetFontColor(System.Drawing.Color.Green);
 				GraphABC.GraphABC.TextOut(width / 10 * 9 - GraphABC.GraphABC.TextWidth("Зелёный") / 2 - 10, height * 1 / 100 * 4 - 10, "Зелёный");
 			}
-			test1 = players[0];
-			test2 = players[1];
-			test3 = players[2];
-			test4 = players[3];
 			GraphABC.GraphABC.SetFontColor(System.Drawing.Color.Black);
 			pushki();
 			wind[nowWind - 1].Draw(height + 20, height / 20, height / 5, height / 5);
@@ -978,8 +968,6 @@ namespace SeaBattles
 						{
 							for (int c = 1; c <= N; c++)
 							{
-								testy = a[b, c];
-								testx = a[enx, eny];
 								if (a[b, c] / 100000 == owner)
 									a[b, c] = 500000 + a[b, c] % 100000;
 							}
