@@ -270,8 +270,7 @@ namespace SeaBattles
 		{
 			for (int b = 1; b <= 8; b++)
 			{
-				s = "wind" + b + ".png";
-				wind[b - 1] = new Picture(s);
+				wind[b - 1] = new Picture("wind" + b + ".png");
 			}
 			int cell = GraphABC.GraphABC.WindowHeight() / M;
 			for (int b = 1; b <= M; b++)
@@ -360,7 +359,6 @@ namespace SeaBattles
 			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("3)Нажать \"закончить\"") / 2, height * 44 / 100, "3)Нажать \"закончить\"");
 			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("Задача каждого игрока заключается в том, чтобы уничтожить главную базу противника и не допустить разрешения своей") / 2, height * 52 / 100, "Задача каждого игрока заключается в том, чтобы уничтожить главную базу противника и не допустить разрешения своей");
 			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("Если главная база игрока уничтожается, его корабли становятся нейтральными, а укрепления вольными городами") / 2, height * 60 / 100, "Если главная база игрока уничтожается, его корабли становятся нейтральными, а укрепления вольными городами");
-			s = klgamers.ToString();
 			GraphABC.GraphABC.SetFontSize(height * 10 / 150);
 			GraphABC.GraphABC.TextOut(width / 6 - GraphABC.GraphABC.TextWidth("Назад") / 2, height * 20 / 100 * 4 - 10, "Назад");
 		}
@@ -387,7 +385,6 @@ namespace SeaBattles
 			GraphABC.GraphABC.SetFontSize(height * 10 / 100);
 			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("Цвет заднего фона") / 2, height * 15 / 100 * 2 - 10, "Цвет заднего фона");
 			GraphABC.GraphABC.SetFontSize(height * 10 / 100 - GraphABC.GraphABC.TextHeight("Цвет заднего фона") / 5);
-			s = klgamers.ToString();
 			GraphABC.GraphABC.TextOut(width / 2 - GraphABC.GraphABC.TextWidth("<  2  >") / 2, height * 15 / 100 * 3 - 10, "<  " + shownColor + "  >");
 			GraphABC.GraphABC.SetFontSize(height * 10 / 100 + 3);
 			GraphABC.GraphABC.TextOut(width / 6 - GraphABC.GraphABC.TextWidth("Назад") / 2, height * 20 / 100 * 4 - 10, "Назад");
@@ -754,13 +751,11 @@ namespace SeaBattles
 				}
 				for (int b = 1; b <= 8; b++)
 				{
-					s = "wind" + b + ".png";
-					wind[b - 1] = new Picture(s);
+					wind[b - 1] = new Picture("wind" + b + ".png");
 				}
 				nowWind = PABCSystem.PABCSystem.Random(8) + 1;
 				game();
 			}
-			s = klgamers.ToString();
 			if (x >= width / 2 - GraphABC.GraphABC.TextWidth(" <  2  > ") / 2 && x <= width / 2 - GraphABC.GraphABC.TextWidth(" 2") / 2
 				&& y >= height * 15 / 100 * 3 - 10 && y <= height * 15 / 100 * 3 - 10 + GraphABC.GraphABC.TextHeight(" 2"))
 			{
