@@ -958,7 +958,7 @@ namespace SeaBattles
 					if (a[enx, eny] / 100 % 1000 == 100)
 					{
 						int owner = a[enx, eny] / 100000;
-						players[a[enx, eny] / 100000 - 1] = 0;
+						players[owner - 1] = 0;
 						for (int b = 1; b <= M; b++)
 						{
 							for (int c = 1; c <= N; c++)
