@@ -675,7 +675,6 @@ namespace SeaBattles
 				pic1100 = new Picture("Эмбсин.jpg");
 				pic1010 = new Picture("1010.png");
 				pic1111 = new Picture("1111.png");
-				pic1112 = new Picture("1112.png");
 				pic1211 = new Picture("1211.png");
 				pic1221 = new Picture("1221.png");
 				pic1311 = new Picture("1311.png");
@@ -719,7 +718,6 @@ namespace SeaBattles
 					pic3332 = new Picture("3332.png");
 					pic5010 = new Picture("5010.png");
 					pic5111 = new Picture("5111.png");
-					pic5112 = new Picture("5112.png");
 					pic5211 = new Picture("5211.png");
 					pic5221 = new Picture("5221.png");
 					pic5311 = new Picture("5311.png");
