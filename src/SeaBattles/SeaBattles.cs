@@ -84,9 +84,7 @@ namespace SeaBattles
 		public static string s;
 		public static int shownColor;
 		public static int whatdo;
-		public static int i;
 		public static int klgamers;
-		public static int j;
 		public static bool run;
 		public static int xvud;
 		public static int yvud;
@@ -982,8 +980,8 @@ namespace SeaBattles
 		public static void MainLoop()
 		{
 			PABCSystem.PABCSystem.Randomize();
-			for (i = 1; i <= M; i++)
-				for (j = 1; j <= N; j++)
+			for (int i = 1; i <= M; i++)
+				for (int j = 1; j <= N; j++)
 					a[i, j] = 0;
 			run = true;
 			GraphABC.GraphABC.Window().Title = "Sea Battles";
